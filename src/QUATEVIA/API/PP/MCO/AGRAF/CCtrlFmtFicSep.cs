@@ -173,14 +173,14 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 
             RepRef = repref;
 
-            // Only the L layout is loaded here; ValidFic accepts "RSS" alone and validates it
+            // Only the L layout is loaded here; ValidFic accepts "RSS" and "Z" and validates them
             // against this layout.
             InitFormat(FmtFic_L, RepFmt + "//clsRSF905_L.xml",
                 out TailleEnrL, out CodeFmtL, out PosEntree);
 
             // The reference list is read once at construction, so changes to the file are not seen
             // until a new instance is built.
-            InitRef(RepRef + "//cim10_ref.txt", ref nabm_ref);
+            InitRef(RepRef + "//clsRSF902_ref.txt", ref nabm_ref);
         }
 
         /// <summary>
@@ -391,20 +391,21 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
             iNbLu = iNbOK = iNbKO = iNbNonBloq = 0;
 
             ArrayList myFmtFic = new ArrayList();
-            // Only one record type is handled; any other type returns false before any file is
-            // opened.
+            // Only types "RSS" and "Z" are handled; any other type returns false before any file
+            // is opened.
             int TailleEnr = -1;
             string CodeFmt = string.Empty;
 
             switch (TypeRSF)
             {
                 case "RSS":
+                case "Z":
                     myFmtFic = FmtFic_L;
                     TailleEnr = TailleEnrL;
                     CodeFmt = CodeFmtL;
                     break;
                 default:
-                    MsgErr = "Type de traitement non flagOKnu";
+                    MsgErr = "Type de traitement non reconnu";
                     return false;
             }
 
@@ -525,10 +526,11 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
                                 // date. All zeros passes without any date check.
                                 intVal = Convert.ToInt32(sChpATesterClose);
                                 if (intVal != 0)// version 18.1 : le systeme ne catalogue plus 00000000 comme date inconrrecte
-                                    DateTime.Parse(
+                                    DateTime.ParseExact(
                                                 sChpATesterClose.Substring(0, 2) + "/" +
                                                 sChpATesterClose.Substring(2, 2) + "/" +
-                                                sChpATesterClose.Substring(4, 4));
+                                                sChpATesterClose.Substring(4, 4),
+                                                "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                             }
                             else
                             {
@@ -559,7 +561,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
                 case "liste":
                     // The reference file must exist under RepRef even though lookups use the list
                     // loaded in memory.
-                    if (File.Exists(RepRef + "\\" + fmt.RefCtl))
+                    if (File.Exists(RepRef + "/" + fmt.RefCtl))
                     {
                         if (fmt.TailleRefCtl != -1)
                         {

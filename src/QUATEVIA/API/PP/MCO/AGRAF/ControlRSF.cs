@@ -260,7 +260,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
                     // This shows accepted lines minus warnings, so for example 37 accepted with 5
                     // warnings gives 32.
                     swLog.WriteLine("................ {0} : {1}%", (NbrLigneAcceptee - NbrAvert), System.Math.Round((Double)((NbrLigneAcceptee - NbrAvert) * 100) / NbrLigneLue, 2));
-                    swLog.WriteLine("Anomalies bloquantes.... {0} : {1}%", NbrAvert, System.Math.Round((Double)(NbrAvert * 100) / NbrLigneLue, 2));
+                    swLog.WriteLine("Anomalies non bloquantes.... {0} : {1}%", NbrAvert, System.Math.Round((Double)(NbrAvert * 100) / NbrLigneLue, 2));
                     swLog.WriteLine("Anomalies bloquantes.... {0} : {1}%", NbrErr, System.Math.Round((Double)(NbrErr * 100) / NbrLigneLue, 2));
                     swLog.WriteLine();
                 }
