@@ -3,7 +3,8 @@
  * It reads the sort description (SSP) that ControlRSF.CreerSSP writes:
  *   line 1: <definition file> <file to sort>
  *   line 2: work file (not used here)
- *   line 3: key, numbers separated by '"': a key type, then pairs of first and last column
+ *   line 3: key, numbers separated by '"': a first number (not used here), then pairs of
+ *           first and last column
  *   line 4: options (not used here)
  * It sorts the lines of the file to sort on the key, keeping the order of equal keys, and
  * writes them to the file of the same name and folder with the extension .res.
@@ -62,7 +63,7 @@ int trific(const char *sNomFicSSP, unsigned long long *dNbLigTT, unsigned long l
         goto fin;
     fic++;
 
-    /* Key: type"first"last"first"last... */
+    /* Key: n"first"last"first"last... */
     nbSeg = 0;
     char *p = strchr(cle, '"');
     while (p && nbSeg < MAX_SEG)
