@@ -231,8 +231,8 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
                 Libelle = string.Empty;
                 PosEntree = 0;
 
-                StreamReader myFmtFile = new StreamReader(FileDesc, Encoding.Default);
-                XmlTextReader myXmlFmt = new XmlTextReader(myFmtFile);
+                using StreamReader myFmtFile = new StreamReader(FileDesc, Encoding.Default);
+                using XmlTextReader myXmlFmt = new XmlTextReader(myFmtFile);
                 // With a null resolver, no external entities or DTDs are fetched while reading the
                 // format.
                 myXmlFmt.XmlResolver = null;
@@ -413,11 +413,11 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
             {
                 // The output and log files are created or truncated even if reading the input
                 // later fails.
-                StreamReader FicHDossOri = new StreamReader(sNomFic, Encoding.Default);
-                FileStream fil1 = new FileStream(sFicLog, FileMode.Create, FileAccess.Write);
-                StreamWriter fLog = new StreamWriter(fil1, Encoding.Default);
-                FileStream fil2 = new FileStream(sFicSor, FileMode.Create, FileAccess.Write);
-                StreamWriter fSor = new StreamWriter(fil2, Encoding.Default);
+                using StreamReader FicHDossOri = new StreamReader(sNomFic, Encoding.Default);
+                using FileStream fil1 = new FileStream(sFicLog, FileMode.Create, FileAccess.Write);
+                using StreamWriter fLog = new StreamWriter(fil1, Encoding.Default);
+                using FileStream fil2 = new FileStream(sFicSor, FileMode.Create, FileAccess.Write);
+                using StreamWriter fSor = new StreamWriter(fil2, Encoding.Default);
                 while ((sEnrFic = FicHDossOri.ReadLine()) != null)
                 {
                     iNbLu = iNbLu + 1;
@@ -462,8 +462,8 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
             }
             catch (Exception e)
             {
-                // Rethrowing this way resets the stack trace. The files opened above are not
-                // closed on this path.
+                // Rethrowing this way resets the stack trace. The files opened above are closed
+                // before it, as the try block ends.
                 throw (e);
             }
             return (flag);

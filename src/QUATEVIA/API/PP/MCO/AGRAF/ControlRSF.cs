@@ -87,10 +87,9 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
                     }
                     else
                     {
-                        // An empty line throws here because Substring(0, 1) needs at least one
-                        // character. The exception is rewrapped as ControlRSFException and
-                        // splitting stops.
-                        switch (sLigne.Substring(0, 1))
+                        // An empty line has no type and goes to err_generic.txt like an unknown
+                        // type.
+                        switch (sLigne.Length > 0 ? sLigne.Substring(0, 1) : string.Empty)
                         {
                             case "B":
                                 srB.WriteLine("{0} {1}", Convert.ToString(nLigne).PadLeft(10, '0'), sLigne);
@@ -182,6 +181,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
                 // These types get no validation. Each one gets an empty error report and has its
                 // whole work file copied as its error work file, so every one of its records goes
                 // on into the merged output.
+                PasDeControle_X("A");
                 PasDeControle_X("B");
                 PasDeControle_X("D");
                 PasDeControle_X("E");
@@ -308,7 +308,8 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
 
             try
             {
-                // Fichiers erreurs .TAV B, D, E, H, M, P, T, Z
+                // Fichiers erreurs .TAV A, B, D, E, H, M, P, T, Z
+                RecupRSF_X("A", swErr);
                 RecupRSF_X("B", swErr);
                 RecupRSF_X("D", swErr);
                 RecupRSF_X("E", swErr);
