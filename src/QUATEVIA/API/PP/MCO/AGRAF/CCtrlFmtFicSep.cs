@@ -207,7 +207,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
                                  out string ChRef)
         {
             StreamReader refDat = new StreamReader(Ref, Encoding.Default);
-            ChRef = refDat.ReadToEnd(); ;
+            ChRef = refDat.ReadToEnd();
             refDat.Close();
         }
 
@@ -351,11 +351,10 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
                 // warning on a line that still counts as valid.
                 if (String.Compare(((CChampFmtFic)aFmtFic[i]).ErrMessage, String.Empty) != 0)
                 {
-                    string msgaux = String.Empty;
                     // Log line layout is line number; error code; format code; 9 characters from
                     // PosEntree; a fixed 123456789; the message. The record must be at least
                     // PosEntree + 9 long.
-                    msgaux = String.Format("{0};{1};{2};{3};123456789;{4};",
+                    string msgaux = String.Format("{0};{1};{2};{3};123456789;{4};",
                                             sNumLigne,
                                             ((CChampFmtFic)aFmtFic[i]).CodeErreur,
                                             CodeFmt,
@@ -369,7 +368,7 @@ namespace QUATEVIA.API.PP.MCO.AGRAF
                 }
                 i++;
                 temp.Remove(0, temp.Length);
-            };
+            }
             ResFmt = ResAux.ToString();
             ResAux.Remove(0, ResAux.Length);
             return flagOK;
